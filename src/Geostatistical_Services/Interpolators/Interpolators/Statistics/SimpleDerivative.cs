@@ -1,0 +1,8 @@
+namespace GeostatisticalServices.Statistics
+{
+    public enum DerivativeStepType
+    {
+        Relative,
+        Absolute
+    }
+}
