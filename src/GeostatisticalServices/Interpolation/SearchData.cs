@@ -378,7 +378,7 @@ namespace GeostatisticalServices.Interpolation
             double miaz1 = Utils.VerifyAzimuth(az1);
             double miaz2 = Utils.VerifyAzimuth(az2);
             double alpha = 2 * Math.PI;
-            if (target == az2) return true;
+            if (target == az2 || target + alpha == miaz2) return true;
             if (miaz1 > miaz2)
             {
                 if (target > 3 * Math.PI / 2 && target > miaz1)

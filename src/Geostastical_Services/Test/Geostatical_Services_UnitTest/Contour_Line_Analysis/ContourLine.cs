@@ -107,7 +107,7 @@ namespace GeostatisticalServices.Contour
             SetEdgeUse(EdgeType.Left, Xindex, Yindex);
             if (!cell.IsVaild) return;
             Kpoint p;
-            if (cell.DiagonalType == DiagonalType.LeftOfAcross)
+            if (cell.DiagonalType == DiagonalType.LeftTop2RightBottom)
             {
                 p = HitValue(cell, EdgeType.Bottom, value, ref IsHit, Xindex, Yindex);
                 if (IsHit)
@@ -211,7 +211,7 @@ namespace GeostatisticalServices.Contour
             if (!cell.IsVaild) return;
             Kpoint p;
 
-            if (cell.DiagonalType == DiagonalType.LeftOfAcross)
+            if (cell.DiagonalType == DiagonalType.LeftTop2RightBottom)
             {
                 p = HitValue(cell, EdgeType.Left, value, ref IsHit, Xindex, Yindex);
                 if (IsHit)
@@ -314,7 +314,7 @@ namespace GeostatisticalServices.Contour
             SetEdgeUse(EdgeType.Right, Xindex, Yindex);
             if (!cell.IsVaild) return;
             Kpoint p;
-            if (cell.DiagonalType == DiagonalType.LeftOfAcross)
+            if (cell.DiagonalType == DiagonalType.LeftTop2RightBottom)
             {
                 p = HitValue(cell, EdgeType.Top, value, ref IsHit, Xindex, Yindex);
                 if (IsHit)
@@ -418,7 +418,7 @@ namespace GeostatisticalServices.Contour
             if (!cell.IsVaild) return;
             Kpoint p;
 
-            if (cell.DiagonalType == DiagonalType.LeftOfAcross)
+            if (cell.DiagonalType == DiagonalType.LeftTop2RightBottom)
             {
                 p = HitValue(cell, EdgeType.Right, value, ref IsHit, Xindex, Yindex);
                 if (IsHit)
@@ -952,7 +952,7 @@ namespace GeostatisticalServices.Contour
                     }
                 case EdgeType.Diagonal:
                     {
-                        if (cell.DiagonalType == DiagonalType.LeftOfAcross)
+                        if (cell.DiagonalType == DiagonalType.LeftTop2RightBottom)
                         {
                             Kpoint p1 = Grid[xIndex, yIndex + 1];
                             Kpoint p2 = Grid[xIndex + 1, yIndex];
