@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using GeostatisticalServices.Geometry;
@@ -22,6 +23,13 @@ namespace GeostatisticalServices.Tests
                 for (int j = 0; j <= 10; j++)
                     points.Add(new Kpoint(i * 10, j * 10, 0, Field(i * 10, j * 10)));
             return points;
+        }
+
+        static IKriging Kriging(string kind, List<Kpoint> points)
+        {
+            IKriging kriging = kind == "simple" ? new SimpleKriging(points) : (IKriging)new UniversalKriging(points);
+            kriging.SetKrigingModel(new KrigingModel(Model.Spherical) { Range = 60, C1 = 6, C0 = 0 });
+            return kriging;
         }
 
         [Fact]
@@ -65,6 +73,68 @@ namespace GeostatisticalServices.Tests
 
             Assert.Equal(5, selected.Count);
             Assert.All(selected, p => Assert.Equal(50, p.Y));
+        }
+
+        [Theory]
+        [InlineData("simple")]
+        [InlineData("universal")]
+        public void KrigingHonoursSamplesAndFollowsTheField(string kind)
+        {
+            IKriging kriging = Kriging(kind, Samples());
+
+            Assert.Equal(Field(30, 40), kriging.Interpolate(30, 40, 0, true)[0], 6);
+            Assert.InRange(kriging.Interpolate(43, 57, 0, true)[0], Field(43, 57) - 0.1, Field(43, 57) + 0.1);
+            double[] cv = kriging.CrossValidation();
+            Assert.Equal(5, cv.Length);
+            Assert.InRange(cv[0], 0, 3);
+            Assert.InRange(cv[2], 0.1, 3);
+        }
+
+        [Theory]
+        [InlineData("simple")]
+        [InlineData("universal")]
+        public void KrigingOnASingularSystemGivesNaN(string kind)
+        {
+            List<Kpoint> points = Samples().Take(20).ToList();
+            points.Add(points[5]);
+            IKriging kriging = Kriging(kind, points);
+            kriging.GetSearch().SetParameters(0, 100);
+            kriging.GetSearch().SetAniso(0, 200, 200);
+
+            Assert.True(double.IsNaN(kriging.Interpolate(15, 15, 0, false)[0]));
+        }
+
+        [Fact]
+        public void VariogramRisesWithDistanceAndDrawsTheModel()
+        {
+            SimpleKriging kriging = (SimpleKriging)Kriging("simple", Samples());
+            ArrayList distances, semivariances;
+
+            kriging.CalculateLags(10, 6, out distances, out semivariances);
+            Assert.Equal(distances.Count, semivariances.Count);
+            for (int i = 1; i < semivariances.Count; i++)
+                Assert.True((double)semivariances[i] > (double)semivariances[i - 1]);
+
+            kriging.CalculateModelGraphic(out distances, out semivariances);
+            Assert.Equal(30, distances.Count);
+            Assert.Equal(kriging.KrigingModel.GetValue((double)distances[10]), (double)semivariances[10]);
+        }
+
+        [Fact]
+        public void EachModelStartsAtZeroAndRisesToTheSill()
+        {
+            foreach (Model type in Enum.GetValues(typeof(Model)))
+            {
+                KrigingModel model = new KrigingModel(type) { Range = 60, C1 = 6, C0 = 1 };
+                Assert.Equal(type, model.ModelType);
+                Assert.Equal(0, model.GetValue(0));
+                Assert.True(model.GetValue(10) > 1);
+                Assert.True(model.GetValue(30) > model.GetValue(10));
+                Assert.True(model.GetValue(60) > model.GetValue(30));
+                // the exponential and gaussian models reach 95 % of the sill at Range, the others all of it
+                Assert.InRange(model.GetValue(60), 1 + 0.95 * 6, 7);
+                Assert.Equal(7, model.GetValue(180), 2);
+            }
         }
     }
 }
