@@ -20,6 +20,67 @@ namespace GeostatisticalServices.Tests
             return new SurfaceGrid(data);
         }
 
+        static double Height(SurfaceGrid grid, double x, double y)
+        {
+            Kpoint point = new Kpoint(x, y, 0, 0);
+            return grid.GetLocation(point).PointHeightInCell(point);
+        }
+
+        static double Trend(double x, double y)
+        {
+            return 0.2 * x + 0.1 * y + 100;
+        }
+
+        // Wells above and below the trend grid, and one far off it
+        static readonly double[,] WellOffsets = { { 23, 34, 3 }, { 67, 52, -2 }, { 45, 81, 1.5 }, { 76, 17, -1 } };
+
+        static List<Kpoint> Wells()
+        {
+            List<Kpoint> wells = new List<Kpoint>();
+            for (int i = 0; i < WellOffsets.GetLength(0); i++)
+                wells.Add(new Kpoint(WellOffsets[i, 0], WellOffsets[i, 1], 0, Trend(WellOffsets[i, 0], WellOffsets[i, 1]) + WellOffsets[i, 2]));
+            wells.Add(new Kpoint(500, 500, 0, 130));
+            return wells;
+        }
+
+        [Fact]
+        public void HeightInCellLiesOnThePlane()
+        {
+            SurfaceGrid grid = Grid(6, 5, (x, y) => 2 * x + 3 * y + 1);
+
+            Assert.Equal(46, Height(grid, 12, 7), 9);
+            Assert.Equal(159, Height(grid, 37, 28), 9);
+            Assert.Null(grid.GetLocation(new Kpoint(500, 500, 0, 0)));
+        }
+
+        [Fact]
+        public void WellResidualsAreTheirHeightsAboveTheGrid()
+        {
+            List<Kpoint> residuals = new WellAdjustmentProcessor(Grid(11, 11, Trend), Wells()).GetWellsResidualHeight();
+
+            Assert.Equal(WellOffsets.GetLength(0), residuals.Count);
+            for (int i = 0; i < residuals.Count; i++)
+                Assert.Equal(WellOffsets[i, 2], residuals[i].W, 9);
+        }
+
+        [Fact]
+        public void LocalAdjustmentPassesThroughTheWells()
+        {
+            SurfaceGrid adjusted = new WellAdjustmentService().MakeAdjustmentSurfaceByLocal(Grid(11, 11, Trend), Wells());
+
+            foreach (Kpoint well in Wells().Take(WellOffsets.GetLength(0)))
+                Assert.Equal(well.W, Height(adjusted, well.X, well.Y), 6);
+        }
+
+        [Fact]
+        public void GlobalAdjustmentPassesNearTheWells()
+        {
+            SurfaceGrid adjusted = new WellAdjustmentService().MakeAdjustmentSurfaceByGlobal(Grid(11, 11, Trend), Wells());
+
+            foreach (Kpoint well in Wells().Take(WellOffsets.GetLength(0)))
+                Assert.InRange(Height(adjusted, well.X, well.Y), well.W - 0.25, well.W + 0.25);
+        }
+
         [Fact]
         public void ContoursOfARampAreOpenLinesAcrossIt()
         {

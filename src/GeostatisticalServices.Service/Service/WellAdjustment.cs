@@ -582,7 +582,7 @@ namespace GeostatisticalServices.Service
 
 		public SurfaceGrid MakeAdjustmentSurfaceByLocal(SurfaceGrid grid, List<Kpoint> wells, KeepWellsConfig kconfig)
 		{
-			return null;
+			return new WellAdjustmentProcessor(grid, wells).MakeGridByLocal(grid.GridParamter);
 		}
 
 		public SurfaceGrid MakeAdjustmentSurfaceByLocal(SurfaceGrid grid, List<Kpoint> wells)
@@ -593,7 +593,9 @@ namespace GeostatisticalServices.Service
 
 		public SurfaceGrid MakeAdjustmentSurfaceByGlobal(SurfaceGrid grid, List<Kpoint> wells, WellAdjustConfig wconfig)
 		{
-			return null;
+			WellAdjustmentProcessor processor = new WellAdjustmentProcessor(grid, wells);
+			IDW idw = new IDW(processor.GetWellsResidualHeight()) { Weigth = 2 };
+			return processor.MakeGridByGlobal(idw, grid.GridParamter);
 		}
 
 		public SurfaceGrid MakeAdjustmentSurfaceByGlobal(SurfaceGrid grid, List<Kpoint> wells)

@@ -490,8 +490,8 @@ namespace GeostatisticalServices.Service
         private Kpoint UnitCross(Kpoint point, Kpoint vecPoint)
         {
             Kpoint returnPoint = point;
-            returnPoint.X = point.Y * vecPoint.Z - point.Z * vecPoint.Y;
-            returnPoint.Y = point.Z * vecPoint.X - point.X * vecPoint.Z;
+            returnPoint.X = point.Y * vecPoint.W - point.W * vecPoint.Y;
+            returnPoint.Y = point.W * vecPoint.X - point.X * vecPoint.W;
             returnPoint.Z = point.X * vecPoint.Y - point.Y * vecPoint.X;
             returnPoint.W = returnPoint.Z;
             returnPoint.Normalize(0.000001);
