@@ -38,11 +38,13 @@ namespace GeostatisticalServices.Geometry
                 return;
             }
             Node h = root;
-            while (h.Children[Quadrant(h, x, y)] != null)
+            int q = Quadrant(h, x, y);
+            while (h.Children[q] != null)
             {
-                h = h.Children[Quadrant(h, x, y)];
+                h = h.Children[q];
+                q = Quadrant(h, x, y);
             }
-            h.Children[Quadrant(h, x, y)] = node;
+            h.Children[q] = node;
         }
 
         /// <summary>

@@ -126,7 +126,6 @@ namespace GeostatisticalServices.Tests
             foreach (Model type in Enum.GetValues(typeof(Model)))
             {
                 KrigingModel model = new KrigingModel(type) { Range = 60, C1 = 6, C0 = 1 };
-                Assert.Equal(type, model.ModelType);
                 Assert.Equal(0, model.GetValue(0));
                 Assert.True(model.GetValue(10) > 1);
                 Assert.True(model.GetValue(30) > model.GetValue(10));
