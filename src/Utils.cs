@@ -371,7 +371,7 @@ namespace GeostatisticalServices.Geometry
         public static Kpoint AzimuthDist(Kpoint ptoI, double[] azi, double dist)
         {
             double distXY = Math.Sin(azi[1]) * dist;
-            return new Kpoint(ptoI.X + Math.Sin(azi[0]) * distXY, ptoI.Y + Math.Cos(azi[0]) * distXY, Math.Cos(azi[1]) * dist, 0);
+            return new Kpoint(ptoI.X + Math.Sin(azi[0]) * distXY, ptoI.Y + Math.Cos(azi[0]) * distXY, ptoI.Z + Math.Cos(azi[1]) * dist, 0);
         }
     }
 

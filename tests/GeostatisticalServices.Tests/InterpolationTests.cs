@@ -73,6 +73,8 @@ namespace GeostatisticalServices.Tests
 
             Assert.Equal(5, selected.Count);
             Assert.All(selected, p => Assert.Equal(50, p.Y));
+            // the search box's corners are offset from the center's height, not from 0
+            Assert.Equal(15, Utils.AzimuthDist(new Kpoint(0, 0, 5, 0), new double[] { 0, 0 }, 10).Z, 9);
         }
 
         [Theory]
@@ -88,6 +90,20 @@ namespace GeostatisticalServices.Tests
             Assert.Equal(5, cv.Length);
             Assert.InRange(cv[0], 0, 3);
             Assert.InRange(cv[2], 0.1, 3);
+            // the third figure is the root mean square of the kriging errors
+            double[] errors = Samples().Select(p => kriging.Interpolate(p.X, p.Y, 0, false)[1]).ToArray();
+            Assert.Equal(Math.Sqrt(errors.Average(e => e * e)), cv[2], 9);
+        }
+
+        [Fact]
+        public void SimpleKrigingBeyondTheRangeGivesTheMeanAndTheSill()
+        {
+            SimpleKriging kriging = new SimpleKriging(Samples());
+            kriging.SetKrigingModel(new KrigingModel(Model.Spherical) { Range = 5, C1 = 5, C0 = 1 });
+
+            double[] result = kriging.Interpolate(45, 55, 0, true);
+            Assert.Equal(kriging.C, result[0], 9);
+            Assert.Equal(Math.Sqrt(6), result[1], 9);
         }
 
         [Theory]

@@ -73,6 +73,18 @@ namespace GeostatisticalServices.Tests
         }
 
         [Fact]
+        public void MovingACellTwiceGivesTheSameCell()
+        {
+            Kpoint well = new Kpoint(23, 34, 0, 110);
+            GridCellHelper cell = Grid(11, 11, Trend).GetLocation(well);
+            cell.PointHeightInCell(well);
+
+            GridCellHelper first = cell.MoveByInvertDistance(well), second = cell.MoveByInvertDistance(well);
+            Assert.Equal(first.LeftTop.Point.W, second.LeftTop.Point.W, 9);
+            Assert.Equal(first.RightBottom.Point.W, second.RightBottom.Point.W, 9);
+        }
+
+        [Fact]
         public void GlobalAdjustmentPassesNearTheWells()
         {
             SurfaceGrid adjusted = new WellAdjustmentService().MakeAdjustmentSurfaceByGlobal(Grid(11, 11, Trend), Wells());
@@ -113,6 +125,17 @@ namespace GeostatisticalServices.Tests
                 Assert.Equal(40 - radius, line.Points.Min(p => p.X), 6);
                 Assert.Equal(40 + radius, line.Points.Max(p => p.Y), 6);
             }
+        }
+
+        [Fact]
+        public void ContourAcrossCellsWithAMissingCornerIsOpen()
+        {
+            // the bottom corners are missing: the line around the peak at (10, 10) runs from the top edge to the top edge
+            ContourLine contours = new ContourLine(Grid(3, 2, (x, y) => y == 0 && x != 10 ? double.NaN : (x == 10 && y == 10 ? 10 : 0)), new ContourParamters(5, 5, 10));
+
+            Line line = Enumerable.Range(0, contours.LineCount).Select(i => contours[i]).Single(l => l.LineType == LineType.Open);
+            Assert.Equal(new[] { 5.0, 10, 15 }, line.Points.Select(p => p.X));
+            Assert.Equal(new[] { 10.0, 5, 10 }, line.Points.Select(p => p.Y));
         }
     }
 }

@@ -178,10 +178,10 @@ namespace GeostatisticalServices.Interpolation
                 quadTreeValues.Clean();
                 c1x = x - (wx * (1 + mult));
                 c1y = y - (wy * (1 + mult));
-                c1z = y - (wz * (1 + mult));
+                c1z = z - (wz * (1 + mult));
                 c2x = x + (wx * (1 + mult));
                 c2y = y + (wy * (1 + mult));
-                c2z = y + (wz * (1 + mult));
+                c2z = z + (wz * (1 + mult));
                 Interval xpr = new Interval(c1x, c2x);
                 Interval ypr = new Interval(c1y, c2y);
                 Interval zpr = new Interval(c1z, c2z);

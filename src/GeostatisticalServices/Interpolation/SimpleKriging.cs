@@ -234,7 +234,7 @@ namespace GeostatisticalServices.Interpolation
 
             for (int i = 0; i < nPPL; i++)
             {
-                this.vectorG[i] = this.mmodel.GetValue(Utils.GetDistance(x, y, z, cpoints[i]));
+                this.vectorG[i] = mmodel.C0 + mmodel.C1 - this.mmodel.GetValue(Utils.GetDistance(x, y, z, cpoints[i]));
             }
             for (int kl = 0; kl < nPPL; kl++)
             {
@@ -254,7 +254,7 @@ namespace GeostatisticalServices.Interpolation
             {
                 sill += this.weights[i] * this.vectorG[i];
             }
-            sill = Math.Sqrt(sill);
+            sill = Math.Sqrt(mmodel.C0 + mmodel.C1 - sill);
             return new double[2] { sum, sill };
         }
 
@@ -312,7 +312,7 @@ namespace GeostatisticalServices.Interpolation
                 for (int j = 0; j < nPn; j++)
                 {
                     msemiVarTeo[i, j] = mmodel.GetValue(mdistances[i, j]);
-                    inva[i, j] = mmodel.GetValue(mdistances[i, j]);
+                    inva[i, j] = mmodel.C0 + mmodel.C1 - mmodel.GetValue(mdistances[i, j]);
                 }
 
             }
@@ -343,7 +343,7 @@ namespace GeostatisticalServices.Interpolation
                     if (point.Error != 0)
                     {
                         point.SdtError = point.Zinte - point.W;
-                        sumInt += point.Error;
+                        sumInt += point.Error * point.Error;
                         sum += point.SdtError;
                         sumvarrel += (point.SdtError) / (point.Error);
                         sumvarZ2 += ((point.SdtError / point.Error) * (point.SdtError / point.Error));

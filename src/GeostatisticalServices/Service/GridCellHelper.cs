@@ -297,6 +297,7 @@ namespace GeostatisticalServices.Service
         /// <returns></returns>
         private double[] GetMovedCell(Kpoint p, Kpoint[] t, double[] w)
         {
+            t = (Kpoint[])t.Clone();
             t[0].X -= p.X; t[0].Y -= p.Y;
             t[1].X -= p.X; t[1].Y -= p.Y;
             t[2].X -= p.X; t[2].Y -= p.Y;

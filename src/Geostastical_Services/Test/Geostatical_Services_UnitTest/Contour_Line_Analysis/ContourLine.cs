@@ -731,7 +731,7 @@ namespace GeostatisticalServices.Contour
             foreach (EdgeType type in cell.EdgeLines)
             {
                 p1 = HitValue(cell, type, value, ref find, i, j);
-                if (find) { }
+                if (find) return find;
             }
             return find;
         }
@@ -759,7 +759,7 @@ namespace GeostatisticalServices.Contour
                     if (IsHit)
                     {
                         p = HitValue(cell, EdgeType.Left, value, ref IsHit, i, j);
-                        if (IsHit && !IsEdgeUse(EdgeType.Left, i, j))
+                        if (IsHit && p != p2 && !IsEdgeUse(EdgeType.Left, i, j))
                         {
                             line.Points.Add(p2);
                             line.Points.Add(p);
@@ -768,7 +768,7 @@ namespace GeostatisticalServices.Contour
                             lines.Add(line);
                         }
                         p = HitValue(cell, EdgeType.Right, value, ref IsHit, i, j);
-                        if (IsHit && !IsEdgeUse(EdgeType.Right, i, j))
+                        if (IsHit && p != p2 && !IsEdgeUse(EdgeType.Right, i, j))
                         {
                             line.Points.Add(p2);
                             line.Points.Add(p);
@@ -777,7 +777,7 @@ namespace GeostatisticalServices.Contour
                             lines.Add(line);
                         }
                         p = HitValue(cell, EdgeType.Top, value, ref IsHit, i, j);
-                        if (IsHit && !IsEdgeUse(EdgeType.Top, i, j))
+                        if (IsHit && p != p2 && !IsEdgeUse(EdgeType.Top, i, j))
                         {
                             line.Points.Add(p2);
                             line.Points.Add(p);
@@ -786,7 +786,7 @@ namespace GeostatisticalServices.Contour
                             lines.Add(line);
                         }
                         p = HitValue(cell, EdgeType.Bottom, value, ref IsHit, i, j);
-                        if (IsHit && !IsEdgeUse(EdgeType.Bottom, i, j))
+                        if (IsHit && p != p2 && !IsEdgeUse(EdgeType.Bottom, i, j))
                         {
                             line.Points.Add(p2);
                             line.Points.Add(p);
