@@ -28,7 +28,7 @@ namespace GeostatisticalServices.Example
             SimpleKriging kriging = new SimpleKriging(samples);
             kriging.KrigingModel = new KrigingModel(Model.Spherical) { Range = kriging.MaxDistance, C1 = kriging.MaxVariance };
             double[] cv = kriging.CrossValidation();
-            Console.WriteLine("Cross-validation: RMSE {0:0.###}, mean error {1:0.###}, mean kriging error {2:0.###}, mean standardized error {3:0.###}, RMS standardized error {4:0.###}",
+            Console.WriteLine("Cross-validation: RMSE {0:0.###}, mean error {1:0.###}, RMS kriging error {2:0.###}, mean standardized error {3:0.###}, RMS standardized error {4:0.###}",
                 cv[0], cv[1], cv[2], cv[3], cv[4]);
 
             // 20 x 20 cells over the samples' extent
