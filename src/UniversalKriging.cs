@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using GeostatisticalServices.Geometry;
+using GeostatisticalServices.Statistics;
 
 namespace GeostatisticalServices.Interpolation
 {
@@ -9,8 +10,8 @@ namespace GeostatisticalServices.Interpolation
     public class UniversalKriging : DataSourceInterpolators, IKriging, IInterpolator
     {
         private double[,] mlags;
-        private double maux;
-        private double mauxV;
+        private double maxDistance;
+        private double maxVariance;
         private double lag;
         private IKrigingModel mmodel;
 
@@ -32,12 +33,12 @@ namespace GeostatisticalServices.Interpolation
 
         public double MaxDistance
         {
-            get { return maux; }
+            get { return maxDistance; }
         }
 
         public double MaxVariance
         {
-            get { return mauxV; }
+            get { return maxVariance; }
         }
 
         #region Properties
@@ -139,7 +140,7 @@ namespace GeostatisticalServices.Interpolation
 
         public void CalculateModelGraphic(out ArrayList gdistF, out ArrayList gsemiT)
         {
-            double k = maux / 30;
+            double k = maxDistance / 30;
             gdistF = new ArrayList();
             gsemiT = new ArrayList();
 
@@ -252,7 +253,6 @@ namespace GeostatisticalServices.Interpolation
                 est += weights[i] * cpointsF[i].W;
             }
 
-            double ux = weights[nPn] + (weights[nPn + 1] * x) + (weights[nPn + 2] * y);
             double error = 0;
 
             for (int i = 0; i <= nPn + 2; i++)
@@ -274,13 +274,13 @@ namespace GeostatisticalServices.Interpolation
                     mdistances[i, j] = Utils.GetDistance(cpoints[i], cpoints[j]);
                     msemiVarEmp[i, j] = Utils.GetSemivariance(cpoints[i], cpoints[j]);
 
-                    if (mdistances[i, j] > maux)
+                    if (mdistances[i, j] > maxDistance)
                     {
-                        maux = mdistances[i, j];
+                        maxDistance = mdistances[i, j];
                     }
-                    if (msemiVarEmp[i, j] > mauxV)
+                    if (msemiVarEmp[i, j] > maxVariance)
                     {
-                        mauxV = msemiVarEmp[i, j];
+                        maxVariance = msemiVarEmp[i, j];
                     }
 
                 }
@@ -296,13 +296,13 @@ namespace GeostatisticalServices.Interpolation
 
                     double dist = Mdistances(i, j);
                     double var = MsemiVarEmp(i, j);
-                    if (dist > maux)
+                    if (dist > maxDistance)
                     {
-                        maux = dist;
+                        maxDistance = dist;
                     }
-                    if (var > mauxV)
+                    if (var > maxVariance)
                     {
-                        mauxV = var;
+                        maxVariance = var;
                     }
 
                 }
@@ -348,35 +348,20 @@ namespace GeostatisticalServices.Interpolation
                 }
             }
 
-            GeostatisticalServices.Statistics.Matrix inva2;
-            inva2 = GeostatisticalServices.Statistics.Matrix.FromDoubleArray(inva).Invert();
-            inva = GeostatisticalServices.Statistics.Matrix.ToDoubleArray(inva2);
+            inva = Matrix.ToDoubleArray(Matrix.FromDoubleArray(inva).Invert());
         }
         #endregion
 
         public override double[] CrossValidation()
         {
             double[] metrics = new double[5];
-            List<Kpoint> auxArray = new List<Kpoint>();
-            double sotMin = 0;
-            double zintSum = 0;
-            double zintSum2 = 0;
-            double sotMinErr = 0;
+            double sumSquaredError = 0;
+            double sumError = 0;
             int points = 0;
-            double varErrSum = 0, sotMalErrSum = 0, sotMalErrSum2= 0;
+            double varErrSum = 0, sumStandardizedError = 0, sumStandardizedError2= 0;
 
             for (int p = 0; p < this.npoints; p++)
             {
-                auxArray = new List<Kpoint>();
-
-                for (int i = 0; i < this.npoints; i++)
-                {
-                    if (i != p)
-                    {
-                        auxArray.Add(this.Kpoints[i]);
-                    }
-                }
-
                 Kpoint c = this.Kpoints[p];
                 double[] res = this.Interpolate(c.X, c.Y, c.Z, false);
                 
@@ -390,12 +375,10 @@ namespace GeostatisticalServices.Interpolation
                         c.SdtError = c.Zinte - c.W;
 
                         varErrSum += c.Error * c.Error;
-                        sotMinErr += c.SdtError;
-                        sotMalErrSum += (c.SdtError / c.Error);
-                        sotMalErrSum2 += ( c.SdtError / c.Error) * (c.SdtError / c.Error);
-                        zintSum += c.Zinte;
-                        zintSum2 += c.Zinte * c.Zinte;
-                        sotMin += (c.SdtError * c.SdtError);
+                        sumError += c.SdtError;
+                        sumStandardizedError += (c.SdtError / c.Error);
+                        sumStandardizedError2 += ( c.SdtError / c.Error) * (c.SdtError / c.Error);
+                        sumSquaredError += (c.SdtError * c.SdtError);
                         points++;
                     }
 
@@ -405,11 +388,11 @@ namespace GeostatisticalServices.Interpolation
             
             if (points > 0)
             {
-                metrics[0] = Math.Sqrt(sotMin / (points ));
-                metrics[1] = sotMinErr / (points);
+                metrics[0] = Math.Sqrt(sumSquaredError / (points ));
+                metrics[1] = sumError / (points);
                 metrics[2] = Math.Sqrt(varErrSum / (points ));
-                metrics[3] = sotMalErrSum / (points);
-                metrics[4] = Math.Sqrt(sotMalErrSum2/(points));
+                metrics[3] = sumStandardizedError / (points);
+                metrics[4] = Math.Sqrt(sumStandardizedError2/(points));
             }
             else
                 return null;

@@ -15,11 +15,10 @@ namespace GeostatisticalServices.Interpolation
 				return kpoints;
 			}
 		}
-		double[] extent1 = { Double.MaxValue, Double.MaxValue, Double.MaxValue, Double.MinValue, Double.MinValue, Double.MinValue };
-		double[] extentZ1 = { Double.MaxValue, Double.MinValue };
-		int npoints1;
-		double[,] cpoints1;
-		QuadTree quadTree1;
+		double[] _extent = { Double.MaxValue, Double.MaxValue, Double.MaxValue, Double.MinValue, Double.MinValue, Double.MinValue };
+		double[] _extentZ = { Double.MaxValue, Double.MinValue };
+		int _npoints;
+		QuadTree _quadTree;
 		SearchData search;
 
 		public SearchData Search
@@ -29,22 +28,22 @@ namespace GeostatisticalServices.Interpolation
 		}
 		public double[] extent
 		{
-			get { return extent1; }
-			set { extent1 = value; }
+			get { return _extent; }
+			set { _extent = value; }
 		}
 		public double[] extentZ
 		{
-			get { return extentZ1; }
-			set { extentZ1 = value; }
+			get { return _extentZ; }
+			set { _extentZ = value; }
 		}
 		public QuadTree quadTree
 		{
-			get { return quadTree1; }
-			set { quadTree1 = value; }
+			get { return _quadTree; }
+			set { _quadTree = value; }
 		}
 		public int npoints
 		{
-			get { return npoints1; }
+			get { return _npoints; }
 		}
 
 		public SearchData GetSearch()
@@ -56,8 +55,8 @@ namespace GeostatisticalServices.Interpolation
 
 		private void CreatePoints(List<Kpoint> data)
 		{
-			npoints1 = data.Count;
-			quadTree1 = new QuadTree();
+			_npoints = data.Count;
+			_quadTree = new QuadTree();
 			Stat statX = new Stat(false);
 			Stat statY = new Stat(false);
 			Stat statZ = new Stat(false);
@@ -66,20 +65,20 @@ namespace GeostatisticalServices.Interpolation
 			for (int ip = 0; ip < data.Count; ip++)
 			{
 				Kpoint point = data[ip];
-				quadTree1.Insert(point.X, point.Y, point);
-				statX = statX + new Stat(point.Y);
-				statY = statY + new Stat(point.X);
+				_quadTree.Insert(point.X, point.Y, point);
+				statX = statX + new Stat(point.X);
+				statY = statY + new Stat(point.Y);
 				statZ = statZ + new Stat(point.Z);
 				statW = statW + new Stat(point.W);
 			}
-			extentZ1 = new double[] { statW.Min, statW.Max };
-			extent1 = new double[] { statY.Min, statX.Min, statZ.Min, statY.Max, statX.Max, statZ.Max };
+			_extentZ = new double[] { statW.Min, statW.Max };
+			_extent = new double[] { statX.Min, statY.Min, statZ.Min, statX.Max, statY.Max, statZ.Max };
 		}
 
 		public DataSourceInterpolators(List<Kpoint> data)
 		{
 			CreatePoints(data);
-			search = new SearchData(kpoints, this.quadTree1, this.extent1);
+			search = new SearchData(kpoints, this._quadTree, this._extent);
 		}
 
 	}

@@ -48,20 +48,13 @@ namespace GeostatisticalServices.Interpolation
 		public override double[] CrossValidation()
 		{
 			double[] results = new double[2];
-			List<Kpoint> kpoints = new List<Kpoint>();
 			double ei = 0.0;
 			int cont = 0;
 			double sdtError = 0;
 			for (int i = 0; i < npoints; i++)
 			{
-				kpoints = new List<Kpoint>();
-				for (int j = 0; j < npoints; j++)
-				{
-					if (j != i) kpoints.Add(Kpoints[j]);
-				}
 				Kpoint coord = Kpoints[i];
 				double[] va = Interpolate(coord.X,coord.Y,coord.Z, false);
-				double varein = va[1];
 				if (!va[0].Equals(Double.NaN))
 				{
 					coord.Zinte = va[0];

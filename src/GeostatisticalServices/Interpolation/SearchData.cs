@@ -305,12 +305,12 @@ namespace GeostatisticalServices.Interpolation
 
         private void ConfigEllipse(Kpoint center)
         {
-            double loc1_ = majorRadio * (1 + mult);
-            double loc2_ = minorRadio * (1 + mult);
-            double dis2foc = Math.Sqrt((loc1_ * loc1_) - (loc2_ * loc2_));
+            double majorAxis = majorRadio * (1 + mult);
+            double minorAxis = minorRadio * (1 + mult);
+            double dis2foc = Math.Sqrt((majorAxis * majorAxis) - (minorAxis * minorAxis));
             focu1 = Utils.AzimuthDist(center, azimuth, dis2foc);
             focu2 = Utils.AzimuthDist(center, azimuth, -1 * dis2foc);
-            distConst = 2 * loc1_;
+            distConst = 2 * majorAxis;
         }
 
         private void CheckSector(Kpoint center, Kpoint target, bool include)
@@ -319,16 +319,16 @@ namespace GeostatisticalServices.Interpolation
             {
                 return;
             }
-            double loc1_ = majorRadio * (1 + mult);
-            double loc2_ = minorRadio * (1 + mult);
-            double prevDist = Utils.GetDistance(target, center);
+            double majorAxis = majorRadio * (1 + mult);
+            double minorAxis = minorRadio * (1 + mult);
+            double distance = Utils.GetDistance(target, center);
             double dist2f = Utils.GetDistance(focu2, target) + Utils.GetDistance(focu1, target);
             double arAzimuth = Utils.GetAzimuth(center, target);
             if (type == 1)
             {
-                if (loc2_ == loc1_)
+                if (minorAxis == majorAxis)
                 {
-                    if (prevDist > loc1_)// check range
+                    if (distance > majorAxis)// check range
                     {
                         return;
                     }
@@ -340,12 +340,12 @@ namespace GeostatisticalServices.Interpolation
                         return;
                     }
                 }
-                ListToCheck[0].Add(new KDistance(prevDist, arAzimuth, target));
+                ListToCheck[0].Add(new KDistance(distance, arAzimuth, target));
                 return;
             }
-            if (loc2_ == loc1_)
+            if (minorAxis == majorAxis)
             {
-                if (prevDist > loc1_)// check range
+                if (distance > majorAxis)// check range
                 {
                     return;
                 }
@@ -361,11 +361,11 @@ namespace GeostatisticalServices.Interpolation
             int k = 0; //for sector
             double alpha = 2 * Math.PI;
             double i = 0;
-            while (i < (2 * Math.PI))
+            while (i < alpha)
             {
                 if (VerifyRegion(this.azimuth + i, this.azimuth + (i + (alpha / this.type)), arAzimuth))
                 {
-                    ListToCheck[k].Add(new KDistance(prevDist, arAzimuth, target));
+                    ListToCheck[k].Add(new KDistance(distance, arAzimuth, target));
                 }
                 k++;
                 i += alpha / this.type;

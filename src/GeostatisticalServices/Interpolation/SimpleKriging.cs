@@ -13,14 +13,14 @@ namespace GeostatisticalServices.Interpolation
     public class SimpleKriging : DataSourceInterpolators, IKriging, IInterpolator
     {
         private double[,] mlags;
-        private double maux = 0,_C = 0, mauxV = 0,lag;
+        private double maxDistance = 0,_C = 0, maxVariance = 0,lag;
         private IKrigingModel mmodel;
         double[] vectorG,weights;
 
         /// <summary>
         /// Constructor of class.
         /// </summary>
-        /// <param name_="data">points</param>
+        /// <param name="data">points</param>
         public SimpleKriging(List<Kpoint> data) : base(data)
         {
             CalculateDistances();
@@ -35,10 +35,10 @@ namespace GeostatisticalServices.Interpolation
             set { this.mmodel = value; }
         }
         public double MaxDistance {
-            get { return maux; }
+            get { return maxDistance; }
         }
         public double MaxVariance {
-            get { return mauxV; }
+            get { return maxVariance; }
         }
         public double ValueLag {
             get { return lag; }
@@ -52,8 +52,8 @@ namespace GeostatisticalServices.Interpolation
         /// <summary>
         /// method to calculate the distance between two points.
         /// </summary>
-        /// <param name_="i">points number</param>
-        /// <param name_="j">points number</param>
+        /// <param name="i">points number</param>
+        /// <param name="j">points number</param>
         /// <returns></returns>
         public double Mdistances(int i, int j)
         {
@@ -63,7 +63,7 @@ namespace GeostatisticalServices.Interpolation
         /// <summary>
         /// semivariance
         /// </summary>
-        /// <param name_="i">point's number</param>
+        /// <param name="i">point's number</param>
         /// <param name="j">point's number</param>
         /// <returns></returns>
         public double MsemiVarEmp(int i, int j)
@@ -125,7 +125,7 @@ namespace GeostatisticalServices.Interpolation
                     this.mlags[i, 2] = this.mlags[i, 2] / this.mlags[i, 4];
                     this.mlags[i, 3] = this.mlags[i, 3] / this.mlags[i, 4];
                     gdist.Add(this.mlags[i, 2]);
-                    gsemi.Add((double)this.mlags[i, 3]);
+                    gsemi.Add(this.mlags[i, 3]);
                 }
                 else
                 {
@@ -140,7 +140,7 @@ namespace GeostatisticalServices.Interpolation
         /// <returns></returns>
         public void CalculateModelGraphic(out ArrayList gdistF, out ArrayList gsemiT)
         {
-            double interval = this.maux / 30;
+            double interval = this.maxDistance / 30;
             gdistF = new ArrayList();
             gsemiT = new ArrayList();
             for (int i = 0; i < 30; i++)
@@ -192,9 +192,9 @@ namespace GeostatisticalServices.Interpolation
         /// <summary>
         /// Interpolate a point in the field.
         /// </summary>
-        /// <param name_="x">coordinate x</param>
-        /// <param name_="y">coordinate y</param>
-        /// <param name_="z">coordinate z</param>
+        /// <param name="x">coordinate x</param>
+        /// <param name="y">coordinate y</param>
+        /// <param name="z">coordinate z</param>
         /// <returns></returns>
         public override double[] Interpolate(double x, double y, double z, bool include)
         {
@@ -249,13 +249,13 @@ namespace GeostatisticalServices.Interpolation
                 sum += weights[i] * (cpoints[i].W - _C);
             }
             sum += _C;
-            double sill = 0.0;
+            double error = 0.0;
             for (int i = 0; i < nPPL; i++)
             {
-                sill += this.weights[i] * this.vectorG[i];
+                error += this.weights[i] * this.vectorG[i];
             }
-            sill = Math.Sqrt(mmodel.C0 + mmodel.C1 - sill);
-            return new double[2] { sum, sill };
+            error = Math.Sqrt(mmodel.C0 + mmodel.C1 - error);
+            return new double[2] { sum, error };
         }
 
         void CalculateDistancesAround(ref List<Kpoint> cpoints, ref double[,] mdistances, ref double[,] msemiVarEmp)
@@ -267,13 +267,13 @@ namespace GeostatisticalServices.Interpolation
 
                     mdistances[i, j] = Utils.GetDistance(cpoints[i], cpoints[j]);
                     msemiVarEmp[i, j] = Utils.GetSemivariance(cpoints[i], cpoints[j]);
-                    if (mdistances[i, j] > maux)
+                    if (mdistances[i, j] > maxDistance)
                     {
-                        this.maux = mdistances[i, j];
+                        this.maxDistance = mdistances[i, j];
                     }
-                    if (msemiVarEmp[i, j] > mauxV)
+                    if (msemiVarEmp[i, j] > maxVariance)
                     {
-                        this.mauxV = msemiVarEmp[i, j];
+                        this.maxVariance = msemiVarEmp[i, j];
 
                     }
                 }
@@ -282,7 +282,7 @@ namespace GeostatisticalServices.Interpolation
 
         void CalculateDistances()
         {
-            double dist = 0, seni = 0;
+            double dist = 0, semi = 0;
             _C = 0;
             for (int i = 0; i < npoints; i++)
             {
@@ -290,14 +290,14 @@ namespace GeostatisticalServices.Interpolation
                 for (int j = 0; j < npoints; j++)
                 {
                     dist = Mdistances(i, j);
-                    seni = MsemiVarEmp(i, j);
-                    if (dist > maux)
+                    semi = MsemiVarEmp(i, j);
+                    if (dist > maxDistance)
                     {
-                        this.maux = dist;
+                        this.maxDistance = dist;
                     }
-                    if (seni > mauxV)
+                    if (semi > maxVariance)
                     {
-                        this.mauxV = seni;
+                        this.maxVariance = semi;
 
                     }
                 }
@@ -316,9 +316,7 @@ namespace GeostatisticalServices.Interpolation
                 }
 
             }
-            Matrix matrixa = Matrix.FromDoubleArray(inva).Invert();
-
-            inva = Matrix.ToDoubleArray(matrixa);
+            inva = Matrix.ToDoubleArray(Matrix.FromDoubleArray(inva).Invert());
 
         }
 
@@ -328,8 +326,8 @@ namespace GeostatisticalServices.Interpolation
         /// <returns></returns>
         public override double[] CrossValidation()
         {
-            double[] rmse = new double[5];
-            double sum = 0, sspe = 0, sumInt = 0, count = 0, sumvarrel = 0, sumvarZ2 = 0;
+            double[] metrics = new double[5];
+            double sum = 0, sspe = 0, varErrSum = 0, count = 0, sumvarrel = 0, sumvarZ2 = 0;
             /*Start*/
 
             for (int j = 0; j < npoints; j++)
@@ -343,7 +341,7 @@ namespace GeostatisticalServices.Interpolation
                     if (point.Error != 0)
                     {
                         point.SdtError = point.Zinte - point.W;
-                        sumInt += point.Error * point.Error;
+                        varErrSum += point.Error * point.Error;
                         sum += point.SdtError;
                         sumvarrel += (point.SdtError) / (point.Error);
                         sumvarZ2 += ((point.SdtError / point.Error) * (point.SdtError / point.Error));
@@ -354,14 +352,14 @@ namespace GeostatisticalServices.Interpolation
             }
             if (count > 0)
             {
-                rmse[0] = Math.Sqrt(sspe / count);
-                rmse[1] = sum / count;
-                rmse[2] = Math.Sqrt(sumInt / count);
-                rmse[3] = sumvarrel / count;
-                rmse[4] = Math.Sqrt(sumvarZ2 / count);
+                metrics[0] = Math.Sqrt(sspe / count);
+                metrics[1] = sum / count;
+                metrics[2] = Math.Sqrt(varErrSum / count);
+                metrics[3] = sumvarrel / count;
+                metrics[4] = Math.Sqrt(sumvarZ2 / count);
             }
             else return null;
-            return rmse;
+            return metrics;
         }
 
         public DataSourceInterpolators GetDataSource()
