@@ -12,7 +12,6 @@ namespace GeostatisticalServices.Contour
         private List<Line> lines = new List<Line>();
         private ContourParamters _Param;
         private bool[, ,] EdgeUsed;
-        private string s;
 
         public ContourLine(SurfaceGrid grid, ContourParamters param)
         {
@@ -95,8 +94,8 @@ namespace GeostatisticalServices.Contour
         {
             for (double value = _Param.StarValue; value <= _Param.EndValue; value += _Param.Step)
             {
-                List<Line> lines1 = TraceContourLine(value);
-                if (lines1.Count > 0) lines.AddRange(lines1);
+                List<Line> valueLines = TraceContourLine(value);
+                if (valueLines.Count > 0) lines.AddRange(valueLines);
                 ClearUsedFlag();
             }
         }
@@ -519,7 +518,7 @@ namespace GeostatisticalServices.Contour
         private List<Line> TraceCloseContourLine(double value)
         {
             List<Line> lines = new List<Line>();
-            foreach (Tuple<int, int> indx in Grid.VialdCells)
+            foreach (Tuple<int, int> indx in Grid.ValidCells)
             {
                 bool IsHit = false;
                 int i = indx.Item1, j = indx.Item2;
@@ -567,27 +566,27 @@ namespace GeostatisticalServices.Contour
                 int xIndex = i, yIndex = j;
                 while (nextcell != null && nextcell.IsVaild)
                 {
-                    GridCell cell3 = null;
+                    GridCell followingCell = null;
                     switch (nextedge)
                     {
                         case EdgeType.Left:
                             xIndex += 1;
-                            ProcessLeftEdge(nextcell, line, value, ref cell3, ref nextedge, xIndex, yIndex);
+                            ProcessLeftEdge(nextcell, line, value, ref followingCell, ref nextedge, xIndex, yIndex);
                             break;
                         case EdgeType.Right:
                             xIndex -= 1;
-                            ProcessRightEdge(nextcell, line, value, ref cell3, ref nextedge, xIndex, yIndex);
+                            ProcessRightEdge(nextcell, line, value, ref followingCell, ref nextedge, xIndex, yIndex);
                             break;
                         case EdgeType.Top:
                             yIndex -= 1;
-                            ProcessTopEdge(nextcell, line, value, ref cell3, ref nextedge, xIndex, yIndex);
+                            ProcessTopEdge(nextcell, line, value, ref followingCell, ref nextedge, xIndex, yIndex);
                             break;
                         case EdgeType.Bottom:
                             yIndex += 1;
-                            ProcessBottomEdge(nextcell, line, value, ref cell3, ref nextedge, xIndex, yIndex);
+                            ProcessBottomEdge(nextcell, line, value, ref followingCell, ref nextedge, xIndex, yIndex);
                             break;
                     }
-                    nextcell = cell3;
+                    nextcell = followingCell;
                 }
             }
             return lines;
@@ -695,27 +694,27 @@ namespace GeostatisticalServices.Contour
                 int xIndex = i, yIndex = j;
                 while (nextcell != null && nextcell.IsVaild)
                 {
-                    GridCell cell3 = null;
+                    GridCell followingCell = null;
                     switch (nextedge)
                     {
                         case EdgeType.Left:
                             xIndex += 1;
-                            ProcessLeftEdge(nextcell, line, value, ref cell3, ref nextedge, xIndex, yIndex);
+                            ProcessLeftEdge(nextcell, line, value, ref followingCell, ref nextedge, xIndex, yIndex);
                             break;
                         case EdgeType.Right:
                             xIndex -= 1;
-                            ProcessRightEdge(nextcell, line, value, ref cell3, ref nextedge, xIndex, yIndex);
+                            ProcessRightEdge(nextcell, line, value, ref followingCell, ref nextedge, xIndex, yIndex);
                             break;
                         case EdgeType.Top:
                             yIndex -= 1;
-                            ProcessTopEdge(nextcell, line, value, ref cell3, ref nextedge, xIndex, yIndex);
+                            ProcessTopEdge(nextcell, line, value, ref followingCell, ref nextedge, xIndex, yIndex);
                             break;
                         case EdgeType.Bottom:
                             yIndex += 1;
-                            ProcessBottomEdge(nextcell, line, value, ref cell3, ref nextedge, xIndex, yIndex);
+                            ProcessBottomEdge(nextcell, line, value, ref followingCell, ref nextedge, xIndex, yIndex);
                             break;
                     }
-                    nextcell = cell3;
+                    nextcell = followingCell;
                 }
 
             }
@@ -840,27 +839,27 @@ namespace GeostatisticalServices.Contour
                 int xIndex = i, yIndex = j;
                 while (nextcell != null && nextcell.IsVaild)
                 {
-                    GridCell cell3 = null;
+                    GridCell followingCell = null;
                     switch (nextedge)
                     {
                         case EdgeType.Left:
                             xIndex += 1;
-                            ProcessLeftEdge(nextcell, line, value, ref cell3, ref nextedge, xIndex, yIndex);
+                            ProcessLeftEdge(nextcell, line, value, ref followingCell, ref nextedge, xIndex, yIndex);
                             break;
                         case EdgeType.Right:
                             xIndex -= 1;
-                            ProcessRightEdge(nextcell, line, value, ref cell3, ref nextedge, xIndex, yIndex);
+                            ProcessRightEdge(nextcell, line, value, ref followingCell, ref nextedge, xIndex, yIndex);
                             break;
                         case EdgeType.Top:
                             yIndex -= 1;
-                            ProcessTopEdge(nextcell, line, value, ref cell3, ref nextedge, xIndex, yIndex);
+                            ProcessTopEdge(nextcell, line, value, ref followingCell, ref nextedge, xIndex, yIndex);
                             break;
                         case EdgeType.Bottom:
                             yIndex += 1;
-                            ProcessBottomEdge(nextcell, line, value, ref cell3, ref nextedge, xIndex, yIndex);
+                            ProcessBottomEdge(nextcell, line, value, ref followingCell, ref nextedge, xIndex, yIndex);
                             break;
                     }
-                    nextcell = cell3;
+                    nextcell = followingCell;
                 }
 
             }

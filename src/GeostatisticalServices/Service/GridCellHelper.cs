@@ -5,7 +5,7 @@ namespace GeostatisticalServices.Service
 {
     public class GridCellHelper
     {
-        internal static GridCell VialdCell = new GridCell(false, false, false, DiagonalType.LeftTop2RightBottom);
+        internal static GridCell InvalidCell = new GridCell(false, false, false, DiagonalType.LeftTop2RightBottom);
         internal static GridCell EdgeLeftCell = new GridCell(true, false, false, DiagonalType.LeftTop2RightBottom);
         internal static GridCell EdgeLeftTriCell = new GridCell(true, false, true, DiagonalType.LeftTop2RightBottom);
         internal static GridCell EdgeRightCell = new GridCell(true, false, false, DiagonalType.RightTop2LeftBottom);
@@ -132,7 +132,7 @@ namespace GeostatisticalServices.Service
         public GridCell GetCell()
         {
 
-            if (!IsVaild) return VialdCell;
+            if (!IsVaild) return InvalidCell;
             if (!IsMiddleCell)
             {
                 if (dType == DiagonalType.LeftTop2RightBottom)
@@ -336,93 +336,93 @@ namespace GeostatisticalServices.Service
             double p2l = Utils.GetDistance(point, RightTop.Point);
             double p3l = Utils.GetDistance(point, LeftBottom.Point);
             double p4l = Utils.GetDistance(point, RightBottom.Point);
-            double x1 = double.NaN;
-            double x2 = double.NaN;
-            double x3 = double.NaN;
-            double x4 = double.NaN;
-            double y1 = double.NaN;
-            double y2 = double.NaN;
-            double y3 = double.NaN;
-            double y4 = double.NaN;
+            double weight1 = double.NaN;
+            double weight2 = double.NaN;
+            double weight3 = double.NaN;
+            double weight4 = double.NaN;
+            double inverse1 = double.NaN;
+            double inverse2 = double.NaN;
+            double inverse3 = double.NaN;
+            double inverse4 = double.NaN;
             double sumTemp = 0;
             #region 求权重 
             if (Math.Abs(p1l) > tol)
             {
-                y1 = 1 / p1l;
-                sumTemp += y1;
+                inverse1 = 1 / p1l;
+                sumTemp += inverse1;
             }
             if (Math.Abs(p2l) > tol)
             {
-                y2 = 1 / p2l;
-                sumTemp += y2;
+                inverse2 = 1 / p2l;
+                sumTemp += inverse2;
             }
             if (Math.Abs(p3l) > tol)
             {
-                y3 = 1 / p3l;
-                sumTemp += y3;
+                inverse3 = 1 / p3l;
+                sumTemp += inverse3;
             }
             if (Math.Abs(p4l) > tol)
             {
-                y4 = 1 / p4l;
-                sumTemp += y4;
+                inverse4 = 1 / p4l;
+                sumTemp += inverse4;
             }
-            if ((y1 != double.NaN) && (sumTemp > tol))
+            if ((inverse1 != double.NaN) && (sumTemp > tol))
             {
-                x1 = y1 / sumTemp;
+                weight1 = inverse1 / sumTemp;
             }
-            if ((y2 != double.NaN) && (sumTemp > tol))
+            if ((inverse2 != double.NaN) && (sumTemp > tol))
             {
-                x2 = y2 / sumTemp;
+                weight2 = inverse2 / sumTemp;
             }
-            if ((y3 != double.NaN) && (sumTemp > tol))
+            if ((inverse3 != double.NaN) && (sumTemp > tol))
             {
-                x3 = y3 / sumTemp;
+                weight3 = inverse3 / sumTemp;
             }
-            if ((y4 != double.NaN) && (sumTemp > tol))
+            if ((inverse4 != double.NaN) && (sumTemp > tol))
             {
-                x4 = y4 / sumTemp;
+                weight4 = inverse4 / sumTemp;
             }
             #endregion
             if (PointinTriangle(triangleone, point))
             {
                 if (dType == DiagonalType.LeftTop2RightBottom)
                 {
-                    double[] newws = GetMovedCell(point, triangleone, new double[] { x1, x2, x4 });
-                    Kpoint temp2 = new Kpoint(LeftTop.Point.X, LeftTop.Point.Y, 0, newws[0]);
-                    Kpoint temp3 = new Kpoint(RightTop.Point.X, RightTop.Point.Y, 0, newws[1]);
-                    Kpoint temp4 = new Kpoint(RightBottom.Point.X, RightBottom.Point.Y, 0, newws[2]);
-                    Kpoint temp1 = new Kpoint(LeftBottom.Point.X, LeftBottom.Point.Y, 0, newws[3]);
-                    return new GridCellHelper(surfaceGrid, temp2, temp3, temp1, temp4);
+                    double[] newHeights = GetMovedCell(point, triangleone, new double[] { weight1, weight2, weight4 });
+                    Kpoint leftTop = new Kpoint(LeftTop.Point.X, LeftTop.Point.Y, 0, newHeights[0]);
+                    Kpoint rightTop = new Kpoint(RightTop.Point.X, RightTop.Point.Y, 0, newHeights[1]);
+                    Kpoint rightBottom = new Kpoint(RightBottom.Point.X, RightBottom.Point.Y, 0, newHeights[2]);
+                    Kpoint leftBottom = new Kpoint(LeftBottom.Point.X, LeftBottom.Point.Y, 0, newHeights[3]);
+                    return new GridCellHelper(surfaceGrid, leftTop, rightTop, leftBottom, rightBottom);
                 }
                 else
                 {
-                    double[] newws = GetMovedCell(point, triangleone, new double[] { x1, x2, x3 });
-                    Kpoint temp1 = new Kpoint(LeftTop.Point.X, LeftTop.Point.Y, 0, newws[0]);
-                    Kpoint temp2 = new Kpoint(RightTop.Point.X, RightTop.Point.Y, 0, newws[1]);
-                    Kpoint temp3 = new Kpoint(LeftBottom.Point.X, LeftBottom.Point.Y, 0, newws[2]);
-                    Kpoint temp4 = new Kpoint(RightBottom.Point.X, RightBottom.Point.Y, 0, newws[3]);
-                    return new GridCellHelper(surfaceGrid, temp1, temp2, temp3, temp4);
+                    double[] newHeights = GetMovedCell(point, triangleone, new double[] { weight1, weight2, weight3 });
+                    Kpoint leftTop = new Kpoint(LeftTop.Point.X, LeftTop.Point.Y, 0, newHeights[0]);
+                    Kpoint rightTop = new Kpoint(RightTop.Point.X, RightTop.Point.Y, 0, newHeights[1]);
+                    Kpoint leftBottom = new Kpoint(LeftBottom.Point.X, LeftBottom.Point.Y, 0, newHeights[2]);
+                    Kpoint rightBottom = new Kpoint(RightBottom.Point.X, RightBottom.Point.Y, 0, newHeights[3]);
+                    return new GridCellHelper(surfaceGrid, leftTop, rightTop, leftBottom, rightBottom);
                 }
             }
             else
             {
                 if (dType == DiagonalType.LeftTop2RightBottom)
                 {
-                    double[] newws = GetMovedCell(point, triangletwo, new double[] { x1, x3, x4 });
-                    Kpoint temp1 = new Kpoint(LeftTop.Point.X, LeftTop.Point.Y, 0, newws[0]);
-                    Kpoint temp2 = new Kpoint(LeftBottom.Point.X, LeftBottom.Point.Y, 0, newws[1]);
-                    Kpoint temp3 = new Kpoint(RightBottom.Point.X, RightBottom.Point.Y, 0, newws[2]);
-                    Kpoint temp4 = new Kpoint(RightTop.Point.X, RightTop.Point.Y, 0, newws[3]);
-                    return new GridCellHelper(surfaceGrid, temp1, temp4, temp2, temp3);
+                    double[] newHeights = GetMovedCell(point, triangletwo, new double[] { weight1, weight3, weight4 });
+                    Kpoint leftTop = new Kpoint(LeftTop.Point.X, LeftTop.Point.Y, 0, newHeights[0]);
+                    Kpoint leftBottom = new Kpoint(LeftBottom.Point.X, LeftBottom.Point.Y, 0, newHeights[1]);
+                    Kpoint rightBottom = new Kpoint(RightBottom.Point.X, RightBottom.Point.Y, 0, newHeights[2]);
+                    Kpoint rightTop = new Kpoint(RightTop.Point.X, RightTop.Point.Y, 0, newHeights[3]);
+                    return new GridCellHelper(surfaceGrid, leftTop, rightTop, leftBottom, rightBottom);
                 }
                 else
                 {
-                    double[] newws = GetMovedCell(point, triangletwo, new double[] { x2, x3, x4 });
-                    Kpoint temp1 = new Kpoint(RightTop.Point.X, RightTop.Point.Y, 0, newws[0]);
-                    Kpoint temp2 = new Kpoint(LeftBottom.Point.X, LeftBottom.Point.Y, 0, newws[1]);
-                    Kpoint temp3 = new Kpoint(RightBottom.Point.X, RightBottom.Point.Y, 0, newws[2]);
-                    Kpoint temp4 = new Kpoint(LeftTop.Point.X, LeftTop.Point.Y, 0, newws[3]);
-                    return new GridCellHelper(surfaceGrid, temp4, temp1, temp2, temp3);
+                    double[] newHeights = GetMovedCell(point, triangletwo, new double[] { weight2, weight3, weight4 });
+                    Kpoint rightTop = new Kpoint(RightTop.Point.X, RightTop.Point.Y, 0, newHeights[0]);
+                    Kpoint leftBottom = new Kpoint(LeftBottom.Point.X, LeftBottom.Point.Y, 0, newHeights[1]);
+                    Kpoint rightBottom = new Kpoint(RightBottom.Point.X, RightBottom.Point.Y, 0, newHeights[2]);
+                    Kpoint leftTop = new Kpoint(LeftTop.Point.X, LeftTop.Point.Y, 0, newHeights[3]);
+                    return new GridCellHelper(surfaceGrid, leftTop, rightTop, leftBottom, rightBottom);
                 }
             }
 
@@ -473,7 +473,7 @@ namespace GeostatisticalServices.Service
             a = t1.X * t2.Y - t1.X * t3.Y - t2.X * t1.Y + t2.X * t3.Y + t3.X * t1.Y - t3.X * t2.Y;
             return -(-t1.X * t2.Y * t3.W + t1.X * t3.Y * t2.W + t2.X * t1.Y * t3.W - t2.X * t3.Y * t1.W - t3.X * t1.Y * t2.W + t3.X * t2.Y * t1.W) / a;
         }
-        private double planzlinerSolveZ(Kpoint p0, Kpoint n, double x, double y)
+        private double PlaneSolveZ(Kpoint p0, Kpoint n, double x, double y)
         {
             if (double.IsNaN(n.W))
                 return double.NaN;
@@ -512,7 +512,7 @@ namespace GeostatisticalServices.Service
             {
                 Kpoint n = UnitCross(a, b);
                 Kpoint p0 = triangle[0];
-                return planzlinerSolveZ(p0, n, point.X, point.Y);
+                return PlaneSolveZ(p0, n, point.X, point.Y);
             }
             else if (canCrossA)
             {

@@ -12,7 +12,7 @@ namespace GeostatisticalServices.Service
 	public class SurfaceGrid
 	{
 		internal List<Tuple<int,int>> EdgeCells = new List<Tuple<int,int>>();
-		internal List<Tuple<int, int>> VialdCells = new List<Tuple<int, int>>();
+		internal List<Tuple<int, int>> ValidCells = new List<Tuple<int, int>>();
 
 		public SurfaceGrid(Kpoint[,] gridData)
 		{
@@ -44,7 +44,7 @@ namespace GeostatisticalServices.Service
 
 					if (nanPoint >= 2)
 					{
-						cells[x, y] = GridCellHelper.VialdCell;
+						cells[x, y] = GridCellHelper.InvalidCell;
 					}
 
 					else
@@ -84,7 +84,7 @@ namespace GeostatisticalServices.Service
 							gh.IsMiddleCell = false;
 						}
 
-						VialdCells.Add(new Tuple<int, int>(x, y));
+						ValidCells.Add(new Tuple<int, int>(x, y));
 						gh.InitDiagonalType();
 
 						cells[x, y] = gh.GetCell();
@@ -468,7 +468,7 @@ namespace GeostatisticalServices.Service
 			return residualGrid;
 		}
 
-		SurfaceGrid MermergeGrid()
+		SurfaceGrid MergeGrid()
 		{
 			int xCellCount = residualGrid.ColumnCount;
 			int yCellCount = residualGrid.RowCount;
@@ -493,7 +493,7 @@ namespace GeostatisticalServices.Service
 		public SurfaceGrid MakeGridByGlobal(IInterpolator inter, GridParameter gridparamter)
 		{
 			InnerMakeResidualGrid(inter, gridparamter);
-			return MermergeGrid();
+			return MergeGrid();
 		}
 
 		public SurfaceGrid MakeGridByLocal(GridParameter gridparamter)
