@@ -20,9 +20,9 @@ namespace GeostatisticalServices.Geometry
             this.R = new Stat(false);
             this.B = new Stat(false);
             this.G = new Stat(false);
-            this.R += new Stat((double)r);
-            this.B += new Stat((double)b);
-            this.G += new Stat((double)g);
+            this.R += new Stat(r);
+            this.B += new Stat(b);
+            this.G += new Stat(g);
         }
 
         RGB(RGB c, RGB d)
