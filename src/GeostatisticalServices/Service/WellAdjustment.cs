@@ -419,8 +419,8 @@ namespace GeostatisticalServices.Service
 
 		void InnerMakeResidualGrid(IInterpolator inter, GridParameter gridparamter)
 		{
-			int xCellCount = (int)Math.Ceiling(gridparamter.Width / gridparamter.IncX) + 1;
-			int yCellCount = (int)Math.Ceiling(gridparamter.Height / gridparamter.IncY) + 1;
+			int xCellCount = gridparamter.ColumnCount;
+			int yCellCount = gridparamter.RowCount;
 
 			Kpoint[,] gridData = new Kpoint[xCellCount, yCellCount];
 
@@ -503,8 +503,8 @@ namespace GeostatisticalServices.Service
 
 		SurfaceGrid InnerMakeLocalGrid(GridParameter gridparamter)
 		{
-			int xCellCount = (int)Math.Ceiling(gridparamter.Width / gridparamter.IncX) + 1;
-			int yCellCount = (int)Math.Ceiling(gridparamter.Height / gridparamter.IncY) + 1;
+			int xCellCount = gridparamter.ColumnCount;
+			int yCellCount = gridparamter.RowCount;
 
 			Kpoint[,] gridData = new Kpoint[xCellCount, yCellCount];
 
