@@ -31,7 +31,7 @@ namespace GeostatisticalServices.Tests
             return 0.2 * x + 0.1 * y + 100;
         }
 
-        // Wells above and below the trend grid, and one far off it
+        // Wells above and below the trend grid, one far off it and one less than a cell past its right edge
         static readonly double[,] WellOffsets = { { 23, 34, 3 }, { 67, 52, -2 }, { 45, 81, 1.5 }, { 76, 17, -1 } };
 
         static List<Kpoint> Wells()
@@ -40,6 +40,7 @@ namespace GeostatisticalServices.Tests
             for (int i = 0; i < WellOffsets.GetLength(0); i++)
                 wells.Add(new Kpoint(WellOffsets[i, 0], WellOffsets[i, 1], 0, Trend(WellOffsets[i, 0], WellOffsets[i, 1]) + WellOffsets[i, 2]));
             wells.Add(new Kpoint(500, 500, 0, 130));
+            wells.Add(new Kpoint(103, 50, 0, 130));
             return wells;
         }
 

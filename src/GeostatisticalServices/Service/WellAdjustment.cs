@@ -281,7 +281,7 @@ namespace GeostatisticalServices.Service
 			if (xIndex == ColumnCount - 1)
 			{				
 				if ((point.X - paramter.XMin) / paramter.IncX > ColumnCount - 1)
-					throw new ArgumentOutOfRangeException();
+					return null;
 
 				xIndex -= 1;
 			}
@@ -289,7 +289,7 @@ namespace GeostatisticalServices.Service
 			if (yIndex == RowCount - 1)
 			{
 				if ((point.Y - paramter.YMin) / paramter.IncY > RowCount-1)
-					throw new ArgumentOutOfRangeException();
+					return null;
 
 				yIndex -= 1;
 			}
