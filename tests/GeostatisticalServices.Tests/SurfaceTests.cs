@@ -109,6 +109,8 @@ namespace GeostatisticalServices.Tests
                 Assert.Equal(0, line.Points.Min(p => p.Y));
                 Assert.Equal(30, line.Points.Max(p => p.Y));
             }
+            // levels in tenths reach the end value
+            Assert.Equal(3, new ContourLine(Grid(5, 4, (x, y) => x / 100), new ContourParamters(0.1, 0.3, 0.1)).LineCount);
         }
 
         [Fact]

@@ -92,7 +92,7 @@ namespace GeostatisticalServices.Contour
         }
         private void TraceContourLines()
         {
-            for (double value = _Param.StarValue; value <= _Param.EndValue; value += _Param.Step)
+            for (double value = _Param.StarValue; value <= _Param.EndValue + _Param.Step * 1e-06; value += _Param.Step)
             {
                 List<Line> valueLines = TraceContourLine(value);
                 if (valueLines.Count > 0) lines.AddRange(valueLines);
