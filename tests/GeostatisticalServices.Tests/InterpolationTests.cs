@@ -60,6 +60,13 @@ namespace GeostatisticalServices.Tests
             Assert.Equal(8, selected.Count);
             for (int i = 0; i < 8; i++)
                 Assert.Contains(selected, p => p.X == expected[i, 0] && p.Y == expected[i, 1]);
+
+            // no more points than the sectors' minimum: all of them, the center's too
+            SearchData few = new IDW(Samples().Take(4).ToList()).GetSearch();
+            few.Type = 4;
+            few.SetParameters(1, 1);
+            few.ListPointAvailables(out selected, 0, 0, 0, true);
+            Assert.Equal(4, selected.Count);
         }
 
         [Fact]

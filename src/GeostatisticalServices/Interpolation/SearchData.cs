@@ -156,8 +156,8 @@ namespace GeostatisticalServices.Interpolation
                         if (p == center) continue;
                         else cpointsF.Add(p);
                     }
-                    return;
                 }
+                return;
             }
 
             double[] intervals = zone(center);
